@@ -1,0 +1,20 @@
+namespace Renrelia.Hostpanel.Plugins.CentralNic.Domain;
+
+// The prices of one zone. A one-year registration costs the setup fee plus the
+// annual fee; a renewal costs the annual fee alone.
+internal sealed record CentralNicZonePrice(
+    string Zone, string Currency, decimal Setup, decimal Annual, decimal Transfer)
+{
+    /// <summary>
+    /// Every map holds only a one-year entry. For example, Setup 5, Annual 10 and Transfer 8 give
+    /// registration 15, transfer 8 and renewal 10.
+    /// </summary>
+    public global::Hostpanel.Sdk.Plugins.Registrar.RegistrarTldPricing ToPricing()
+        => new(Zone, Currency,
+               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
+                   new Dictionary<int, decimal> { [1] = Setup + Annual },
+               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
+                   new Dictionary<int, decimal> { [1] = Transfer },
+               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
+                   new Dictionary<int, decimal> { [1] = Annual });
+}
