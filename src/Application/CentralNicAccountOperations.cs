@@ -61,7 +61,7 @@ internal sealed class CentralNicAccountOperations
     private static Outcome OutcomeOf(CentralNicOutcome failure) => failure switch
     {
         CentralNicOutcome.AccessDenied => Outcome.Forbidden,
-        CentralNicOutcome.LoginFailed => Outcome.Forbidden,
+        CentralNicOutcome.AuthenticationFailed => Outcome.Forbidden,
         _ => Outcome.Unreachable,
     };
 }

@@ -6,6 +6,8 @@ using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
 
+using Hostpanel = global::Hostpanel;
+
 /// <summary>
 ///     The hosting toggle and the editor over the CentralNic zone. The editor works from the attached
 ///     zone itself, so it lists every record type the zone carries.
@@ -134,7 +136,7 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
         {
             null => OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.Done(),
             CentralNicFailure.NotFound or CentralNicFailure.Duplicate => OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone(),
-            var failure => CentralNicOutcomes.ActionFailure(failure, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed),
+            var failure => CentralNicOutcomes.ActionFailure(failure.Value, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed),
         };
     }
 

@@ -3,6 +3,8 @@ using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
 
+using Hostpanel = global::Hostpanel;
+
 /// <summary>
 ///     The shared opening of the two email-forwarding commands: the domain is loaded and the forward
 ///     is looked up.

@@ -165,7 +165,7 @@ internal sealed class CentralNicOrderOperations
             null => ValueResult<RegistrarOrder, RegistrarRefusalReason>.Done(PendingOrder(domain)),
             CentralNicFailure.TransferPending => ValueResult<RegistrarOrder, RegistrarRefusalReason>
                 .AlreadyDone(PendingOrder(domain)),
-            var failure => TransferRefused(failure)
+            var failure => TransferRefused(failure.Value)
         };
     }
 

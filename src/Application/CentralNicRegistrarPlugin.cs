@@ -11,6 +11,8 @@ using Microsoft.Extensions.Logging;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
 
+using Hostpanel = global::Hostpanel;
+
 /// <summary>Thin orchestrator; each operation delegates to a responsibility-shaped
 /// operations class.</summary>
 public sealed class CentralNicRegistrarPlugin : RegistrarProviderBase, IRegistrarOperationsPlugin, IRegistrarPlugin, IRegistrarDnsManagementPlugin, IRegistrarEmailForwardingPlugin, IPluginStatus

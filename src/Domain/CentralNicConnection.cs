@@ -23,7 +23,7 @@ internal sealed record CentralNicConnection(
         }
 
         // TestMode alone chooses which pinned host is used.
-        CentralNicEnvironment environment = connection.TestMode ? CentralNicEnvironment.Test : CentralNicEnvironment.Live;
+        CentralNicEnvironment environment = connection.TestMode ? CentralNicEnvironment.Ote : CentralNicEnvironment.Live;
         return ResolveBase(connection.ApiUrl, environment) is { } baseUri
             ? new CentralNicConnection(login, password, environment, baseUri)
             : null;

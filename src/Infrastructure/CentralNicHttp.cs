@@ -72,7 +72,7 @@ internal sealed class CentralNicHttp(IPanelTransport transport, TimeSpan deadlin
         }
         if (code is >= 400 and <= 499)
         {
-            var kind = code == 422 ? CentralNicUnavailableKind.Transport : CentralNicUnavailableKind.Authentication;
+            var kind = code == 422 ? CentralNicUnavailableKind.AbuseLock : CentralNicUnavailableKind.TemporaryFailure;
             throw new CentralNicUnavailableException(command, kind, code);
         }
         if (code is 520 or 521)
@@ -102,8 +102,8 @@ internal sealed class CentralNicHttp(IPanelTransport transport, TimeSpan deadlin
         {
             PluginHttpFault.ReplyTooLarge => new CentralNicUnexpectedReplyException(command, "the answer is longer than the limit"),
             PluginHttpFault.WrongDestination => new CentralNicUnexpectedReplyException(command, "the answer did not come from the API host"),
-            PluginHttpFault.Timeout => new CentralNicUnavailableException(command, CentralNicUnavailableKind.Timeout),
-            _ => new CentralNicUnavailableException(command, CentralNicUnavailableKind.Unreachable),
+            PluginHttpFault.Timeout => new CentralNicUnavailableException(command, CentralNicUnavailableKind.Timeout, null),
+            _ => new CentralNicUnavailableException(command, CentralNicUnavailableKind.Unreachable, null),
         };
     }
 
