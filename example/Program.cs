@@ -29,8 +29,7 @@ while (Console.ReadLine() is { } line)
         await task;
         Console.WriteLine($"{parts[0]} {JsonSerializer.Serialize(task.GetType().GetProperty("Result")!.GetValue(task), json)}");
     }
-    catch (Exception exception) when (exception is ArgumentException or JsonException or InvalidOperationException or NullReferenceException
-                                      || exception.GetType().Namespace!.StartsWith("Renrelia", StringComparison.Ordinal))
+    catch (Exception exception)
     {
         Console.WriteLine($"{parts[0]} error: {exception.Message}");
     }
