@@ -209,14 +209,16 @@ public sealed class ResellerRegistry(ResellerData data, TimeProvider time)
             return Refuse(NotFound, "Contact not found");
 
         ResellerReply reply = Answer();
-        string[] names = ["firstname", "lastname", "organization", "street", "city", "state", "zip", "country", "phone", "fax", "email"];
-        string[] properties = ["FIRST_NAME", "LAST_NAME", "ORGANIZATION", "STREET", "CITY", "STATE", "ZIP", "COUNTRY", "PHONE", "FAX", "EMAIL"];
-        for (int index = 0; index < names.Length; index++)
+        (string Property, string[] Fields)[] table =
+        [
+            ("FIRST_NAME", ["firstname"]), ("LAST_NAME", ["lastname"]), ("ORGANIZATION", ["organization"]),
+            ("STREET", ["street0", "street1"]), ("CITY", ["city"]), ("STATE", ["state"]), ("ZIP", ["zip"]),
+            ("COUNTRY", ["country"]), ("PHONE", ["phone"]), ("FAX", ["fax"]), ("EMAIL", ["email"]),
+        ];
+        foreach (var (property, fields) in table)
         {
-            string[] values = names[index] == "street"
-                ? [.. new[] { "street0", "street1" }.Select(contact.Fields.GetValueOrDefault).OfType<string>()]
-                : [.. new[] { contact.Fields.GetValueOrDefault(names[index]) }.OfType<string>()];
-            if (values.Length > 0) reply.Add(properties[index], values);
+            List<string> values = fields.Select(contact.Fields.GetValueOrDefault).OfType<string>().ToList();
+            if (values.Count > 0) reply.Add(property, values);
         }
         return reply;
     }
