@@ -1,4 +1,5 @@
 using CentralNicReseller;
+using Hostpanel.Sdk.Plugins.Provisioning;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Hostpanel.Sdk.Plugins.Results;
 using Hostpanel.Sdk.Plugins.Store;
@@ -22,11 +23,12 @@ internal sealed class Harness
     public readonly FakeTimeProvider Clock = new(new DateTimeOffset(2026, 12, 15, 10, 0, 0, TimeSpan.Zero));
     public readonly CentralNicRegistrarPlugin Plugin;
 
-    public Harness(Dictionary<string, string?>? settings = null)
+    public Harness(Dictionary<string, string?>? settings = null, Func<IPanelTransport, IPanelTransport>? wrap = null)
     {
+        var transport = new ResellerTransport(Clock);
         IConfiguration configuration = new ConfigurationBuilder().AddInMemoryCollection(settings ?? []).Build();
         Plugin = new CentralNicRegistrarPlugin(configuration, NullLogger<CentralNicRegistrarPlugin>.Instance,
-            new ResellerTransport(Clock), new InMemoryPluginStore(), CentralNicLimits.ResponseDeadline, Clock);
+            wrap?.Invoke(transport) ?? transport, new InMemoryPluginStore(), CentralNicLimits.ResponseDeadline, Clock);
     }
 
     public static RegistrarDomainContext DomainContext(string name, RegistrarConnection? connection = null, string reference = "order-1") =>

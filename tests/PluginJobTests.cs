@@ -1,4 +1,5 @@
 using Hostpanel.Sdk.Plugins.Enums;
+using Hostpanel.Sdk.Plugins.Provisioning;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Hostpanel.Sdk.Plugins.Results;
 using static Renrelia.Hostpanel.Plugins.CentralNic.Tests.Harness;
@@ -96,6 +97,33 @@ public sealed class PluginJobTests
 
         Assert.Equal([ResultStatus.Done, ResultStatus.AlreadyDone, ResultStatus.NotFound], [cancelled.Status, repeated.Status, otherOrder.Status]);
         Assert.Equal(ResultStatus.NotFound, (await _h.Plugin.CheckDomainActiveAsync(DomainContext("example.com", Two), default)).Status);
+    }
+
+    /// <summary>Hands each call on to the replacement, and answers a cancel that took effect there with a refusal.</summary>
+    private sealed class CancelAnsweredRefused(IPanelTransport registry) : HttpMessageHandler, IPanelTransport
+    {
+        public HttpClient CreateClient() => new(this, disposeHandler: false);
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
+        {
+            var response = await registry.CreateClient().SendAsync(new HttpRequestMessage(request.Method, request.RequestUri) { Content = request.Content }, ct);
+            if ((await request.Content!.ReadAsStringAsync(ct)).Contains("action=CANCEL"))
+                response.Content = new StringContent("code = 552\n");
+            return response;
+        }
+    }
+
+    [Fact]
+    public async Task CancelTransfer_that_took_effect_but_was_answered_refused_is_already_done_on_retry()
+    {
+        var h = new Harness(wrap: registry => new CancelAnsweredRefused(registry));
+        string code = await h.ReleaseAsync("example.com");
+        await h.Plugin.TransferAsync(Transfer("example.com", code), default);
+
+        var refused = await h.Plugin.CancelTransferAsync(DomainContext("example.com", Two, "order-9"), default);
+        var retried = await h.Plugin.CancelTransferAsync(DomainContext("example.com", Two, "order-9"), default);
+
+        Assert.Equal([ResultStatus.Refused, ResultStatus.AlreadyDone], [refused.Status, retried.Status]);
     }
 
     [Fact]

@@ -252,8 +252,8 @@ internal sealed class CentralNicOrderOperations
         var reference = context.Domain.RegistrarRef;
 
         // An attempt we initiate, whatever its outcome — a refused cancel too
-        // may have reached the registry — gets a sent mark. Leaving the mark
-        // behind would make a second cancel refuse a transfer that was
+        // may have reached the registry — gets a sent mark. Removing the mark
+        // would make a second cancel answer NotFound for a transfer that was
         // already turned down.
         var pending = await _api.StatusDomainTransferAsync(connection, domain, ct);
         // No pending transfer: the stored mark alone decides between AlreadyDone and NotFound.
@@ -277,9 +277,8 @@ internal sealed class CentralNicOrderOperations
         if (failure is CentralNicFailure.NotFound)
             return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
-        // Only a refused cancel removes the mark. Otherwise a later cancel would find no pending
-        // transfer and report AlreadyDone for a transfer that was never cancelled.
-        await _cancelled.ForgetAsync(connection, domain, reference, ct);
+        // A refused cancel keeps the mark too: it may have taken effect, and a cancel that did not
+        // still finds the pending transfer on a retry.
         return CentralNicOutcomes.Rejected(TransferReason(failure));
     }
 
