@@ -1,3 +1,4 @@
+using Hostpanel.Sdk.Plugins.Enums;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Hostpanel.Sdk.Plugins.Results;
 using Renrelia.Hostpanel.Plugins.CentralNic.Application.Interfaces;
@@ -5,8 +6,6 @@ using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
-
-using Hostpanel = global::Hostpanel;
 
 /// <summary>
 ///     The hosting toggle and the editor over the CentralNic zone. The editor works from the attached
@@ -18,30 +17,30 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
     /// A domain whose zone is not served here lists as an empty set of records, not a refusal,
     /// because ReadZoneAsync turns NotFound into an empty zone.
     /// </summary>
-    public async Task<ValueResult<IReadOnlyList<RegistrarDnsRecord>, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>> GetDnsRecordsAsync(
+    public async Task<ValueResult<IReadOnlyList<RegistrarDnsRecord>, RegistrarRefusalReason>> GetDnsRecordsAsync(
         RegistrarDomainContext context, CancellationToken ct)
     {
         CentralNicResult<CentralNicLoaded> loaded = await loader.LoadAsync(context.Connection, context.Domain.Name, ct);
         if (loaded.Value is not { } domain)
             return CentralNicOutcomes.ValueFailure<IReadOnlyList<RegistrarDnsRecord>>(
-                loaded.Failure ?? CentralNicFailure.Other, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed);
+                loaded.Failure ?? CentralNicFailure.Other, RegistrarRefusalReason.DnsFailed);
 
         CentralNicResult<IReadOnlyList<CentralNicZoneRecord>> zone = await ReadZoneAsync(domain, ct);
         if (zone.Value is not { } records)
             return CentralNicOutcomes.Refused<IReadOnlyList<RegistrarDnsRecord>>(
-                zone.Failure ?? CentralNicFailure.Other, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed);
+                zone.Failure ?? CentralNicFailure.Other, RegistrarRefusalReason.DnsFailed);
 
-        return ValueResult<IReadOnlyList<RegistrarDnsRecord>, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.Done(
+        return ValueResult<IReadOnlyList<RegistrarDnsRecord>, RegistrarRefusalReason>.Done(
             records.Select(record => record.Record).ToList());
     }
 
-    public async Task<OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>> AddDnsRecordAsync(
+    public async Task<OperationResult<RegistrarRefusalReason>> AddDnsRecordAsync(
         RegistrarDnsRecordContext context, CancellationToken ct)
     {
         // The record is formatted before any API call, so an unformattable record is rejected
         // without loading the domain.
         string? line = CentralNicDnsRecords.Format(context.Record);
-        if (line is null) return CentralNicOutcomes.Rejected(Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.InvalidRecord);
+        if (line is null) return CentralNicOutcomes.Rejected(RegistrarRefusalReason.InvalidRecord);
 
         CentralNicResult<CentralNicLoaded> loaded = await loader.LoadAsync(context.Connection, context.Domain.Name, ct);
         if (loaded.Value is not { } domain) return CentralNicOutcomes.NotRead(loaded.Failure);
@@ -57,17 +56,17 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
 
         // Creating what already exists here is a success, rather than adding a duplicate of it.
         if (records.Any(record => CentralNicDnsRecords.SameRecord(record.Record, context.Record)))
-            return OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone();
+            return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
         // The new line is only added; no line is removed.
         return Answer(await api.ModifyDnsZoneAsync(domain.Connection, domain.Domain, [line], [], ct));
     }
 
-    public async Task<OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>> UpdateDnsRecordAsync(
+    public async Task<OperationResult<RegistrarRefusalReason>> UpdateDnsRecordAsync(
         RegistrarDnsRecordUpdateContext context, CancellationToken ct)
     {
         string? line = CentralNicDnsRecords.Format(context.Updated);
-        if (line is null) return CentralNicOutcomes.Rejected(Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.InvalidRecord);
+        if (line is null) return CentralNicOutcomes.Rejected(RegistrarRefusalReason.InvalidRecord);
 
         CentralNicResult<CentralNicLoaded> loaded = await loader.LoadAsync(context.Connection, context.Domain.Name, ct);
         if (loaded.Value is not { } domain) return CentralNicOutcomes.NotRead(loaded.Failure);
@@ -83,16 +82,16 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
         // If the old record is gone but the updated one is present, a repeated update reports
         // AlreadyDone. If neither is present, it reports NotFound.
         if (existing is null)
-            return updateApplied ? OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone() : OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.NotFound();
+            return updateApplied ? OperationResult<RegistrarRefusalReason>.AlreadyDone() : OperationResult<RegistrarRefusalReason>.NotFound();
         // The record already matches the update, TTL included, so nothing is sent.
-        if (CentralNicDnsRecords.SameRecordAndTtl(existing.Record, context.Updated)) return OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone();
+        if (CentralNicDnsRecords.SameRecordAndTtl(existing.Record, context.Updated)) return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
         // The edited line is added and the matching one removed in the same `MODIFYDNSZONE`: replacing
         // a record is one edit, and letting the old copy stand would leave the zone carrying both.
         return Answer(await api.ModifyDnsZoneAsync(domain.Connection, domain.Domain, [line], [existing.Line], ct));
     }
 
-    public async Task<OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>> DeleteDnsRecordAsync(
+    public async Task<OperationResult<RegistrarRefusalReason>> DeleteDnsRecordAsync(
         RegistrarDnsRecordRemovalContext context, CancellationToken ct)
     {
         CentralNicResult<CentralNicLoaded> loaded = await loader.LoadAsync(context.Connection, context.Domain.Name, ct);
@@ -104,13 +103,13 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
         CentralNicZoneRecord? existing = records.FirstOrDefault(record => CentralNicDnsRecords.SameRecord(record.Record, context.Record));
         // Deleting a record that is not in the zone reports AlreadyDone, so repeating a delete
         // does not fail.
-        if (existing is null) return OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone();
+        if (existing is null) return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
         // Only the first matching line is removed, even if the zone carries more than one match.
         return Answer(await api.ModifyDnsZoneAsync(domain.Connection, domain.Domain, [], [existing.Line], ct));
     }
 
-    public async Task<OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>> SetDnsManagementAsync(
+    public async Task<OperationResult<RegistrarRefusalReason>> SetDnsManagementAsync(
         RegistrarFlagContext context, CancellationToken ct)
     {
         CentralNicResult<CentralNicLoaded> loaded = await loader.LoadAsync(context.Connection, context.Domain.Name, ct);
@@ -120,10 +119,10 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
         // here. Any other failure stops the toggle.
         CentralNicResult status = await api.StatusDnsZoneAsync(domain.Connection, domain.Domain, ct);
         if (status.Failure is { } queryFailure && queryFailure != CentralNicFailure.NotFound)
-            return CentralNicOutcomes.ActionFailure(queryFailure, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed);
+            return CentralNicOutcomes.ActionFailure(queryFailure, RegistrarRefusalReason.DnsFailed);
 
         // The requested state is already the current one, so nothing is sent.
-        if (status.Succeeded == context.Enabled) return OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone();
+        if (status.Succeeded == context.Enabled) return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
         // Enabling attaches an empty zone with no records.
         CentralNicResult attempt = context.Enabled
@@ -134,9 +133,9 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
         // when the call arrived. Both are reported as AlreadyDone.
         return attempt.Failure switch
         {
-            null => OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.Done(),
-            CentralNicFailure.NotFound or CentralNicFailure.Duplicate => OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.AlreadyDone(),
-            var failure => CentralNicOutcomes.ActionFailure(failure.Value, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.DnsFailed),
+            null => OperationResult<RegistrarRefusalReason>.Done(),
+            CentralNicFailure.NotFound or CentralNicFailure.Duplicate => OperationResult<RegistrarRefusalReason>.AlreadyDone(),
+            var failure => CentralNicOutcomes.ActionFailure(failure.Value, RegistrarRefusalReason.DnsFailed),
         };
     }
 
@@ -156,6 +155,6 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
     /// Every edit refused by the API carries InvalidRecord as its refusal reason, whatever the
     /// underlying failure.
     /// </summary>
-    private static OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason> Answer(CentralNicResult result) =>
-        result.Failure is { } failure ? CentralNicOutcomes.ActionFailure(failure, Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason.InvalidRecord) : OperationResult<Hostpanel.Sdk.Plugins.Enums.RegistrarRefusalReason>.Done();
+    private static OperationResult<RegistrarRefusalReason> Answer(CentralNicResult result) =>
+        result.Failure is { } failure ? CentralNicOutcomes.ActionFailure(failure, RegistrarRefusalReason.InvalidRecord) : OperationResult<RegistrarRefusalReason>.Done();
 }

@@ -4,14 +4,13 @@ using Hostpanel.Sdk.Plugins.Lifecycle;
 using Hostpanel.Sdk.Plugins.Provisioning;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Hostpanel.Sdk.Plugins.Results;
+using Hostpanel.Sdk.Plugins.Store;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
-
-using Hostpanel = global::Hostpanel;
 
 /// <summary>Thin orchestrator; each operation delegates to a responsibility-shaped
 /// operations class.</summary>
@@ -33,7 +32,7 @@ public sealed class CentralNicRegistrarPlugin : RegistrarProviderBase, IRegistra
     /// Host-facing constructor. It uses CentralNicLimits.ResponseDeadline and the system clock, so
     /// every production instance shares the same timeout and real time.
     /// </summary>
-    public CentralNicRegistrarPlugin(IConfiguration configuration, ILogger<CentralNicRegistrarPlugin> logger, IPanelTransport transport, Hostpanel.Sdk.Plugins.Store.IPluginStore store)
+    public CentralNicRegistrarPlugin(IConfiguration configuration, ILogger<CentralNicRegistrarPlugin> logger, IPanelTransport transport, IPluginStore store)
         : this(configuration, logger, transport, store, CentralNicLimits.ResponseDeadline, TimeProvider.System) { }
 
     /// <summary>
@@ -41,7 +40,7 @@ public sealed class CentralNicRegistrarPlugin : RegistrarProviderBase, IRegistra
     /// HTTP layer. The clock goes to both the HTTP layer and the cancelled-transfer record, so they
     /// see the same time.
     /// </summary>
-    internal CentralNicRegistrarPlugin(IConfiguration configuration, ILogger<CentralNicRegistrarPlugin> logger, IPanelTransport transport, Hostpanel.Sdk.Plugins.Store.IPluginStore store, TimeSpan deadline, TimeProvider time)
+    internal CentralNicRegistrarPlugin(IConfiguration configuration, ILogger<CentralNicRegistrarPlugin> logger, IPanelTransport transport, IPluginStore store, TimeSpan deadline, TimeProvider time)
         : base(PluginId, configuration, logger)
     {
         // A single API client is shared by all five operations classes, so they all use the same

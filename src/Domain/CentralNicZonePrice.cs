@@ -1,3 +1,5 @@
+using Hostpanel.Sdk.Plugins.Registrar;
+
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 
 // The prices of one zone. A one-year registration costs the setup fee plus the
@@ -9,12 +11,9 @@ internal sealed record CentralNicZonePrice(
     /// Every map holds only a one-year entry. For example, Setup 5, Annual 10 and Transfer 8 give
     /// registration 15, transfer 8 and renewal 10.
     /// </summary>
-    public global::Hostpanel.Sdk.Plugins.Registrar.RegistrarTldPricing ToPricing()
+    public RegistrarTldPricing ToPricing()
         => new(Zone, Currency,
-               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
-                   new Dictionary<int, decimal> { [1] = Setup + Annual },
-               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
-                   new Dictionary<int, decimal> { [1] = Transfer },
-               (global::System.Collections.Generic.IReadOnlyDictionary<int, decimal>)
-                   new Dictionary<int, decimal> { [1] = Annual });
+               new Dictionary<int, decimal> { [1] = Setup + Annual },
+               new Dictionary<int, decimal> { [1] = Transfer },
+               new Dictionary<int, decimal> { [1] = Annual });
 }
