@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
@@ -88,11 +89,11 @@ internal static partial class CentralNicReplyParser
             {
                 // A later code line overrides an earlier one, and an unreadable code clears it
                 // back to null.
-                code = int.TryParse(value.Trim(), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out var parsed) ? parsed : null;
+                code = int.TryParse(value.Trim(), NumberStyles.None, CultureInfo.InvariantCulture, out var parsed) ? parsed : null;
                 continue;
             }
             var keyMatch = PropertyKey().Match(name);
-            if (!keyMatch.Success || int.Parse(keyMatch.Groups[2].Value, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture) > MaxIndex)
+            if (!keyMatch.Success || int.Parse(keyMatch.Groups[2].Value, NumberStyles.None, CultureInfo.InvariantCulture) > MaxIndex)
             {
                 continue;
             }
@@ -103,7 +104,7 @@ internal static partial class CentralNicReplyParser
                 collected[key] = values;
             }
             // A repeated index keeps the last value seen.
-            values[int.Parse(keyMatch.Groups[2].Value, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture)] = value;
+            values[int.Parse(keyMatch.Groups[2].Value, NumberStyles.None, CultureInfo.InvariantCulture)] = value;
         }
         if (code is null)
         {

@@ -1,6 +1,7 @@
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Mapping;
 
 using System.Collections.Generic;
+using System.Globalization;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 
 /// <summary>
@@ -56,8 +57,8 @@ internal static class CentralNicReplyReader
     /// null count, not zero.
     /// </summary>
     public static CentralNicDomainCount Count(CentralNicReply reply) =>
-        new(int.TryParse(reply.First("TOTAL"), System.Globalization.NumberStyles.None,
-            System.Globalization.CultureInfo.InvariantCulture, out int total) ? total : null);
+        new(int.TryParse(reply.First("TOTAL"), NumberStyles.None,
+            CultureInfo.InvariantCulture, out int total) ? total : null);
 
     public static IReadOnlyList<CentralNicZonePrice> ZonePrices(CentralNicReply reply)
     {
