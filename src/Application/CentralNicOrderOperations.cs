@@ -89,7 +89,7 @@ internal sealed class CentralNicOrderOperations
         var nameservers = CentralNicNameservers.Normalize(context.Nameservers);
         // A null result from normalisation and a list of fewer than two nameservers are both
         // refused.
-        if (nameservers is null || nameservers.Count < 2)
+        if (nameservers is null || nameservers.Count < CentralNicLimits.MinNameservers)
             return Refused(RegistrarRefusalReason.InvalidNameservers);
 
         // Registered out of band or retried after a lost response: already done.
@@ -344,7 +344,7 @@ internal sealed class CentralNicOrderOperations
     /// Inclusive range: 1 through 10 years are accepted, while 0, negatives and 11 or more are
     /// refused.
     /// </summary>
-    private static bool IsPeriod(int years) => years is >= 1 and <= 10;
+    private static bool IsPeriod(int years) => years is >= CentralNicLimits.MinYears and <= CentralNicLimits.MaxYears;
 
     private static RegistrarAvailability AvailabilityOf(CentralNicAvailability availability)
     {

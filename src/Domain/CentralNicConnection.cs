@@ -32,7 +32,7 @@ internal sealed record CentralNicConnection(
     /// <summary>
     /// Between 1 and 256 characters, with no control characters.
     /// </summary>
-    private static bool IsCredential(string text) => text.Length is >= 1 and <= 256 && !text.Any(char.IsControl);
+    private static bool IsCredential(string text) => text.Length is >= 1 and <= CentralNicLimits.MaxCredentialLength && !text.Any(char.IsControl);
 
     /// <summary>The pinned secure origin, or an optional explicit origin that names the official CentralNic host.</summary>
     private static Uri? ResolveBase(string? apiUrl, CentralNicEnvironment environment)

@@ -13,7 +13,7 @@ internal sealed record CentralNicZonePrice(
     /// </summary>
     public RegistrarTldPricing ToPricing()
         => new(Zone, Currency,
-               new Dictionary<int, decimal> { [1] = Setup + Annual },
-               new Dictionary<int, decimal> { [1] = Transfer },
-               new Dictionary<int, decimal> { [1] = Annual });
+               new Dictionary<int, decimal> { [CentralNicLimits.PriceYears] = Setup + Annual },
+               new Dictionary<int, decimal> { [CentralNicLimits.PriceYears] = Transfer },
+               new Dictionary<int, decimal> { [CentralNicLimits.PriceYears] = Annual });
 }

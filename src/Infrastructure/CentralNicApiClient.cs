@@ -2,6 +2,7 @@ using System.Globalization;
 using Renrelia.Hostpanel.Plugins.CentralNic.Application.Interfaces;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
+using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Configuration;
 using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Mapping;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Microsoft.Extensions.Logging;
@@ -30,7 +31,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         var reply = await SendAsync(connection, "CheckDomain", [Pair("domain", domain)], ct);
         // Both 210 and 211 count as an answer to the check and are read as availability. Any other
         // code goes through FailureOf as a refusal or, if unmapped, as an exception.
-        return reply.Code is 210 or 211
+        return reply.Code is CentralNicReturnCodes.DomainAvailable or CentralNicReturnCodes.DomainNotAvailable
             ? CentralNicResult<CentralNicAvailability>.Of(CentralNicReplyReader.Availability(reply))
             : CentralNicResult<CentralNicAvailability>.Refused(FailureOf(reply, "CheckDomain"));
     }
@@ -41,7 +42,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         var reply = await SendAsync(connection, "StatusDomain", [Pair("domain", domain)], ct);
         // A NotFound refusal is still returned, but without the warning log. Every other refusal
         // is logged as usual.
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<CentralNicDomainInfo>.Of(CentralNicReplyReader.Domain(domain, reply))
             : CentralNicResult<CentralNicDomainInfo>.Refused(
                 FailureOf(reply, "StatusDomain", logRefusal: CentralNicFailures.Of(reply.Code) != CentralNicFailure.NotFound));
@@ -59,7 +60,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         var reply = await SendAsync(connection, "AddContact", CentralNicContactMapper.ToParameters(contact), ct);
         // A 200 reply without a CONTACT handle breaks the contract, so it throws rather than
         // returning a refusal.
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<string>.Of(reply.First("CONTACT")
                 ?? throw new CentralNicUnexpectedReplyException("AddContact", "no contact handle"))
             : CentralNicResult<string>.Refused(FailureOf(reply, "AddContact"));
@@ -71,7 +72,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         var reply = await SendAsync(connection, "StatusContact", [Pair("contact", handle)], ct);
         // FromReply yields null when a field is missing. That is treated as a contract failure,
         // not a refusal.
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<RegistrarContact>.Of(CentralNicContactMapper.FromReply(reply)
                 ?? throw new CentralNicUnexpectedReplyException("StatusContact", "a contact field is missing"))
             : CentralNicResult<RegistrarContact>.Refused(FailureOf(reply, "StatusContact"));
@@ -148,7 +149,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         var reply = await SendAsync(connection, "SetAuthCode",
             [Pair("domain", domain), Pair("action", "SET")], ct);
         // As with AddContact, a 200 reply must carry AUTH, or the call throws.
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<string>.Of(reply.First("AUTH")
                 ?? throw new CentralNicUnexpectedReplyException("SetAuthCode", "no authorization code"))
             : CentralNicResult<string>.Refused(FailureOf(reply, "SetAuthCode"));
@@ -164,8 +165,8 @@ internal sealed class CentralNicApiClient : ICentralNicApi
     {
         // The limit keeps the list to one entry. The count comes from CentralNicReplyReader.Count,
         // not from the entries returned.
-        var reply = await SendAsync(connection, "QueryDomainList", [Pair("limit", Number(1))], ct);
-        return reply.Code == 200
+        var reply = await SendAsync(connection, "QueryDomainList", [Pair("limit", Number(CentralNicLimits.ConnectionProbeSize))], ct);
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<CentralNicDomainCount>.Of(CentralNicReplyReader.Count(reply))
             : CentralNicResult<CentralNicDomainCount>.Refused(FailureOf(reply, "QueryDomainList"));
     }
@@ -174,7 +175,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         CentralNicConnection connection, CancellationToken ct)
     {
         var reply = await SendAsync(connection, "QueryZoneList", [], ct);
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<IReadOnlyList<CentralNicZonePrice>>.Of(CentralNicReplyReader.ZonePrices(reply))
             : CentralNicResult<IReadOnlyList<CentralNicZonePrice>>.Refused(
                 FailureOf(reply, "QueryZoneList"));
@@ -191,7 +192,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
         CentralNicConnection connection, string zone, CancellationToken ct)
     {
         var reply = await SendAsync(connection, "QueryDNSZoneRRList", [Pair("dnszone", zone)], ct);
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<IReadOnlyList<CentralNicZoneRecord>>.Of(CentralNicReplyReader.Records(zone, reply))
             : CentralNicResult<IReadOnlyList<CentralNicZoneRecord>>.Refused(
                 FailureOf(reply, "QueryDNSZoneRRList"));
@@ -228,7 +229,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
     {
         var reply = await SendAsync(connection, "QueryMailFwdList",
             [Pair("dnszone", zone), Pair("wide", "1")], ct);
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult<IReadOnlyList<CentralNicMailForward>>.Of(CentralNicReplyReader.MailForwards(reply))
             : CentralNicResult<IReadOnlyList<CentralNicMailForward>>.Refused(
                 FailureOf(reply, "QueryMailFwdList"));
@@ -249,7 +250,7 @@ internal sealed class CentralNicApiClient : ICentralNicApi
     {
         // Only 200 counts as done. Every other code goes through FailureOf, which can throw.
         var reply = await SendAsync(connection, command, parameters, ct);
-        return reply.Code == 200
+        return reply.Code == CentralNicReturnCodes.Success
             ? CentralNicResult.Done
             : CentralNicResult.Refused(FailureOf(reply, command));
     }

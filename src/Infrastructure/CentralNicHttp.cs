@@ -5,6 +5,7 @@ using Hostpanel.Sdk.Plugins.Http;
 using Hostpanel.Sdk.Plugins.Provisioning;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
+using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Configuration;
 using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Mapping;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure;
@@ -43,7 +44,7 @@ internal sealed class CentralNicHttp(IPanelTransport transport, TimeSpan deadlin
                 throw new CentralNicUnexpectedReplyException(call.Command, "the HTTP status is not 200");
             }
             // The body is capped at 8 × 1024 × 1024 = 8,388,608 bytes.
-            var bytes = await _http.ReadBoundedAsync(response, 8 * 1024 * 1024, Remaining(started), ct);
+            var bytes = await _http.ReadBoundedAsync(response, CentralNicLimits.MaxResponseBytes, Remaining(started), ct);
             body = Encoding.UTF8.GetString(bytes);
         }
         catch (PluginHttpException exception)
@@ -66,16 +67,16 @@ internal sealed class CentralNicHttp(IPanelTransport transport, TimeSpan deadlin
         var code = reply.Code;
         // Order matters: the range tests run before the table lookup, so a code in 4xx or 520/521
         // never reaches the refusal table.
-        if (code is >= 200 and <= 299)
+        if (code is >= CentralNicReturnCodes.FirstSuccess and <= CentralNicReturnCodes.LastSuccess)
         {
             return reply;
         }
-        if (code is >= 400 and <= 499)
+        if (code is >= CentralNicReturnCodes.FirstTemporary and <= CentralNicReturnCodes.LastTemporary)
         {
-            var kind = code == 422 ? CentralNicUnavailableKind.AbuseLock : CentralNicUnavailableKind.TemporaryFailure;
+            var kind = code == CentralNicReturnCodes.AbuseDetected ? CentralNicUnavailableKind.AbuseLock : CentralNicUnavailableKind.TemporaryFailure;
             throw new CentralNicUnavailableException(command, kind, code);
         }
-        if (code is 520 or 521)
+        if (code is CentralNicReturnCodes.ServerClosing or CentralNicReturnCodes.TooManySessions)
         {
             throw new CentralNicUnavailableException(command, CentralNicUnavailableKind.TemporaryFailure, code);
         }

@@ -3,6 +3,7 @@ namespace Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Mapping;
 using System.Collections.Generic;
 using System.Globalization;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
+using Renrelia.Hostpanel.Plugins.CentralNic.Infrastructure.Configuration;
 
 /// <summary>
 /// Turns gateway replies into plugin records. A missing or unreadable field becomes null, and an
@@ -41,7 +42,7 @@ internal static class CentralNicReplyReader
 
     public static CentralNicAvailability Availability(CentralNicReply reply)
     {
-        bool available = reply.Code == 210;
+        bool available = reply.Code == CentralNicReturnCodes.DomainAvailable;
         bool premium = string.Equals(reply.First("X-FEE-CLASS"), "Premium", StringComparison.OrdinalIgnoreCase);
         string? currency = reply.First("X-FEE-CURRENCY");
         decimal? amount = CentralNicMoney.Parse(reply.First("X-FEE-AMOUNT"));
