@@ -1,11 +1,11 @@
 using Renrelia.Hostpanel.Plugins.CentralNic.Application.Interfaces;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
+using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
 using Hostpanel.Sdk.Plugins.Enums;
 using Hostpanel.Sdk.Plugins.Provisioning;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Microsoft.Extensions.Logging;
 using Outcome = Hostpanel.Sdk.Plugins.Enums.PanelConnectionOutcome;
-using CentralNicOutcome = Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums.CentralNicFailure;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
 
@@ -43,7 +43,7 @@ internal sealed class CentralNicAccountOperations
             // unreachable.
             return counted.Value is { } c
                 ? PanelConnectionTestResult.Connected(null, c.Total)
-                : PanelConnectionTestResult.Failed(OutcomeOf(counted.Failure ?? CentralNicOutcome.Other));
+                : PanelConnectionTestResult.Failed(OutcomeOf(counted.Failure ?? CentralNicFailure.Other));
         }
         catch (CentralNicUnavailableException ex)
         {
@@ -58,10 +58,10 @@ internal sealed class CentralNicAccountOperations
 
     // A refused login or a denied session means the login is wrong or lacks
     // access; any other refusal is reported as the reseller not being reached.
-    private static Outcome OutcomeOf(CentralNicOutcome failure) => failure switch
+    private static Outcome OutcomeOf(CentralNicFailure failure) => failure switch
     {
-        CentralNicOutcome.AccessDenied => Outcome.Forbidden,
-        CentralNicOutcome.AuthenticationFailed => Outcome.Forbidden,
+        CentralNicFailure.AccessDenied => Outcome.Forbidden,
+        CentralNicFailure.AuthenticationFailed => Outcome.Forbidden,
         _ => Outcome.Unreachable,
     };
 }

@@ -8,7 +8,7 @@ using Hostpanel.Sdk.Plugins.Results;
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
 
 /// <summary>
-/// The order operations of <see cref="CentralNicRegistrar"/>: availability, TLD pricing,
+/// The order operations of <see cref="CentralNicRegistrarPlugin"/>: availability, TLD pricing,
 /// registration, transfer and renewal — including their already-done and refusal branches.
 /// </summary>
 internal sealed class CentralNicOrderOperations
@@ -108,8 +108,8 @@ internal sealed class CentralNicOrderOperations
             return CentralNicOutcomes.Refused<RegistrarOrder>(roles.Failure ?? CentralNicFailure.Other, RegistrarRefusalReason.InvalidContact);
 
         var registration = new CentralNicRegistration(domain, context.Years, nameservers, handles);
-        var registered2 = await _api.AddDomainAsync(connection, registration, ct);
-        if (registered2.Failure is { } failure)
+        var added = await _api.AddDomainAsync(connection, registration, ct);
+        if (added.Failure is { } failure)
             return await RegistrationRefusedAsync(connection, domain, failure, ct);
 
         return ValueResult<RegistrarOrder, RegistrarRefusalReason>.Done(
