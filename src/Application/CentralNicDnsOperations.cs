@@ -156,5 +156,5 @@ internal sealed class CentralNicDnsOperations(ICentralNicApi api, CentralNicDoma
     /// underlying failure.
     /// </summary>
     private static OperationResult<RegistrarRefusalReason> Answer(CentralNicResult result) =>
-        result.Failure is { } failure ? CentralNicOutcomes.ActionFailure(failure, RegistrarRefusalReason.InvalidRecord) : OperationResult<RegistrarRefusalReason>.Done();
+        CentralNicOutcomes.Answer(result, RegistrarRefusalReason.InvalidRecord);
 }

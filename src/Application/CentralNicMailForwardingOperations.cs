@@ -156,9 +156,5 @@ internal sealed class CentralNicMailForwardingOperations(ICentralNicApi api, Cen
     }
 
     private static OperationResult<RegistrarRefusalReason> Answer(CentralNicResult result) =>
-        result.Failure switch
-        {
-            null      => OperationResult<RegistrarRefusalReason>.Done(),
-            var failure => CentralNicOutcomes.ActionFailure(failure.Value, RegistrarRefusalReason.InvalidValue),
-        };
+        CentralNicOutcomes.Answer(result, RegistrarRefusalReason.InvalidValue);
 }

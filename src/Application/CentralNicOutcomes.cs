@@ -1,5 +1,6 @@
 using Hostpanel.Sdk.Plugins.Enums;
 using Hostpanel.Sdk.Plugins.Results;
+using Renrelia.Hostpanel.Plugins.CentralNic.Domain;
 using Renrelia.Hostpanel.Plugins.CentralNic.Domain.Enums;
 
 namespace Renrelia.Hostpanel.Plugins.CentralNic.Application;
@@ -52,6 +53,10 @@ internal static class CentralNicOutcomes
         CentralNicFailure.NotFound => OperationResult<RegistrarRefusalReason>.NotFound(),
         _ => OperationResult<RegistrarRefusalReason>.Refused(ReasonOf(failure, whenInvalid)),
     };
+
+    /// <summary>A change the registry made, or its refusal as an action failure.</summary>
+    public static OperationResult<RegistrarRefusalReason> Answer(CentralNicResult result, RegistrarRefusalReason whenInvalid) =>
+        result.Failure is { } failure ? ActionFailure(failure, whenInvalid) : OperationResult<RegistrarRefusalReason>.Done();
 
     /// <summary>A read that yielded no result. Left null, a failure defaults to <c>Other</c>,
     /// which is <c>RegistrarRejectedRequest</c> and never <c>RegistrarUnavailable</c>.</summary>

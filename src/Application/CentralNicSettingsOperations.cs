@@ -24,7 +24,7 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
 
         if (domain.Info.TransferLocked == false) return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
-        return Answer(await api.SetTransferLockAsync(domain.Connection, domain.Domain, false, ct), RegistrarRefusalReason.TransferRejected);
+        return CentralNicOutcomes.Answer(await api.SetTransferLockAsync(domain.Connection, domain.Domain, false, ct), RegistrarRefusalReason.TransferRejected);
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
         if (CentralNicNameservers.SameSet(nameservers, domain.Info.Nameservers))
             return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
-        return Answer(await api.SetNameserversAsync(domain.Connection, domain.Domain, nameservers, ct), RegistrarRefusalReason.InvalidNameservers);
+        return CentralNicOutcomes.Answer(await api.SetNameserversAsync(domain.Connection, domain.Domain, nameservers, ct), RegistrarRefusalReason.InvalidNameservers);
     }
 
     public async Task<OperationResult<RegistrarRefusalReason>> SetAutoRenewAsync(
@@ -73,7 +73,7 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
         if (string.Equals(domain.Info.RenewalMode, mode, StringComparison.Ordinal))
             return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
-        return Answer(await api.SetRenewalModeAsync(domain.Connection, domain.Domain, mode, ct), RegistrarRefusalReason.Misconfigured);
+        return CentralNicOutcomes.Answer(await api.SetRenewalModeAsync(domain.Connection, domain.Domain, mode, ct), RegistrarRefusalReason.Misconfigured);
     }
 
     public async Task<OperationResult<RegistrarRefusalReason>> SetRegistrarLockAsync(
@@ -84,7 +84,7 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
 
         if (domain.Info.TransferLocked == context.Enabled) return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
-        return Answer(await api.SetTransferLockAsync(domain.Connection, domain.Domain, context.Enabled, ct), RegistrarRefusalReason.Misconfigured);
+        return CentralNicOutcomes.Answer(await api.SetTransferLockAsync(domain.Connection, domain.Domain, context.Enabled, ct), RegistrarRefusalReason.Misconfigured);
     }
 
     /// <summary>
@@ -122,7 +122,7 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
         if (created.Value is not { } roles)
             return CentralNicOutcomes.ActionFailure(created.Failure ?? CentralNicFailure.Other, RegistrarRefusalReason.InvalidContact);
 
-        return Answer(await api.SetContactsAsync(domain.Connection, domain.Domain, roles, ct), RegistrarRefusalReason.InvalidContact);
+        return CentralNicOutcomes.Answer(await api.SetContactsAsync(domain.Connection, domain.Domain, roles, ct), RegistrarRefusalReason.InvalidContact);
     }
 
     /// <summary>
@@ -132,7 +132,4 @@ internal sealed class CentralNicSettingsOperations(ICentralNicApi api, CentralNi
         domain.Info.OwnerContact is { } handle
             ? await api.StatusContactAsync(domain.Connection, handle, ct)
             : CentralNicResult<RegistrarContact>.Refused(CentralNicFailure.NotFound);
-
-    private static OperationResult<RegistrarRefusalReason> Answer(CentralNicResult result, RegistrarRefusalReason reason) =>
-        result.Failure is { } failure ? CentralNicOutcomes.ActionFailure(failure, reason) : OperationResult<RegistrarRefusalReason>.Done();
 }
